@@ -1,0 +1,51 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Security;
+
+public partial class CSActUser : IDisposable
+{
+    unsafe private OpensNative.OPSActUser* mActUser;
+
+    /// <summary>
+    /// Frees the user's native data before deleting the object, then nulls the field so a repeat
+    /// call does nothing.
+    /// </summary>
+    private unsafe void releaseNative()
+    {
+        OpensNative.OPSActUser* opsActUser = this.mActUser;
+        if (opsActUser != (OpensNative.OPSActUser*)null)
+        {
+            OpensNative.OPSActUser* opsActUserPtr = opsActUser;
+            OpensNative.OPSActUser_free(opsActUserPtr);
+            OpensNative.delete((void*)opsActUserPtr);
+            this.mActUser = (OpensNative.OPSActUser*)null;
+        }
+    }
+
+    public OpensResult doActivation(string userId, string url, int port)
+    {
+        // Forwards to the four-argument overload with an empty second argument.
+        return this.doActivation(userId, "", url, port);
+    }
+
+    /// <summary>
+    /// Dereferences mActUser, so the field must be non-null.
+    /// </summary>
+    public unsafe OpensResult getLastError()
+    {
+        return (OpensResult)(uint)this.mActUser->mLastError;
+    }
+
+    protected virtual void Dispose(bool disposing)
+    {
+        if (disposing)
+            this.releaseNative();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Security;
+
+public class OpensLicenseDoc : IDisposable
+{
+    unsafe private OpensNative.OPSLicenseDoc* mLicenseDoc;
+
+    /// <summary>
+    /// Takes ownership of o; releaseNative later closes and deletes it.
+    /// </summary>
+    unsafe public OpensLicenseDoc(OpensNative.OPSLicenseDoc* o)
+    {
+        OpensNative.OPSLicenseDoc* opsLicenseDoc1 = this.mLicenseDoc;
+        if (opsLicenseDoc1 != (OpensNative.OPSLicenseDoc*)null)
+        {
+            OpensNative.OPSLicenseDoc* opsLicenseDoc2 = opsLicenseDoc1;
+            OpensNative.OPSLicenseDoc_close(opsLicenseDoc2);
+            OpensNative.delete((void*)opsLicenseDoc2);
+            this.mLicenseDoc = (OpensNative.OPSLicenseDoc*)null;
+        }
+        this.mLicenseDoc = o;
+    }
+
+    /// <summary>
+    /// Closes before delete, and nulls the field so a second Dispose is a no-op.
+    /// </summary>
+    private unsafe void releaseNative()
+    {
+        OpensNative.OPSLicenseDoc* opsLicenseDoc = this.mLicenseDoc;
+        if (opsLicenseDoc != (OpensNative.OPSLicenseDoc*)null)
+        {
+            OpensNative.OPSLicenseDoc* opsLicenseDocPtr = opsLicenseDoc;
+            OpensNative.OPSLicenseDoc_close(opsLicenseDocPtr);
+            OpensNative.delete((void*)opsLicenseDocPtr);
+            this.mLicenseDoc = (OpensNative.OPSLicenseDoc*)null;
+        }
+    }
+
+    /// <summary>
+    /// Both getters dereference mLicenseDoc and need a non-null document.
+    /// </summary>
+    public unsafe OpensResult getLastError()
+    {
+        return (OpensResult)(uint)this.mLicenseDoc->mLastError;
+    }
+
+    public unsafe bool isOpen()
+    {
+        return this.mLicenseDoc->mFlags != (byte)0;
+    }
+
+    /// <summary>
+    /// Only an explicit Dispose frees the native document; a false flag releases nothing.
+    /// </summary>
+    protected virtual void Dispose(bool disposing)
+    {
+        if (disposing)
+            this.releaseNative();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
