@@ -7,6 +7,11 @@ public partial class CSActUser : IDisposable
 {
     unsafe private OpensNative.OPSActUser* mActUser;
 
+    unsafe public CSActUser()
+    {
+        this.mActUser = OpensNative.OPSActUser_create();
+    }
+
     /// <summary>
     /// Frees the user's native data before deleting the object, then nulls the field so a repeat
     /// call does nothing.
@@ -27,6 +32,11 @@ public partial class CSActUser : IDisposable
     {
         // Forwards to the four-argument overload with an empty second argument.
         return this.doActivation(userId, "", url, port);
+    }
+
+    public unsafe OpensResult doActivation(string userId, string password, string url, int port)
+    {
+        return (OpensResult)OpensNative.OPSActUser_activate(this.mActUser, userId, password, url, port);
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ public class CSAuthRequest : IDisposable
     /// </summary>
     public unsafe CSAuthType getType() 
     {
-        return (CSAuthType) *(int*)this.mRequest;
+        return (CSAuthType) (*(int*)this.mRequest);
     }
 
     public unsafe void finishRequest()

@@ -24,6 +24,18 @@ public class OpensEpub : IDisposable
         }
     }
 
+    public unsafe virtual OpensResult open(string path, string license)
+    {
+        this.releaseNative();
+        this.mOpensEpub = OpensNative.OPSEPub_open(path, license, false);
+        return this.getLastError();
+    }
+
+    public unsafe virtual OpensResource getResource(string path)
+    {
+        return new OpensResource(OpensNative.OPSEPub_getResource(this.mOpensEpub, path));
+    }
+
     public unsafe OpensResult close()
     {
         // The pointer is passed even if it is null.

@@ -22,6 +22,18 @@ public class OpensFolder : OpensEpub
         }
     }
 
+    public unsafe override OpensResult open(string path, string license)
+    {
+        this.releaseNative();
+        this.mOpensFolder = (OpensNative.OPSFolder*)OpensNative.OPSEPub_open(path, license, false);
+        return this.getLastError();
+    }
+
+    public unsafe override OpensResource getResource(string path)
+    {
+        return new OpensResource(OpensNative.OPSEPub_getResource((OpensNative.OPSEPub*)this.mOpensFolder, path));
+    }
+
     public unsafe OpensResult close()
     {
         // Closes through the EPUB entry point, so OPSFolder must share OPSEPub's layout.

@@ -23,6 +23,18 @@ public class OpensPdf : OpensEpub
         }
     }
 
+    public unsafe override OpensResult open(string path, string license)
+    {
+        this.releaseNative();
+        this.mOpensPdf = (OpensNative.OPSPdf*)OpensNative.OPSEPub_open(path, license, true);
+        return this.getLastError();
+    }
+
+    public unsafe OpensPdfResource getResource()
+    {
+        return new OpensPdfResource((OpensNative.OPSPDFResource*)OpensNative.OPSEPub_getResource((OpensNative.OPSEPub*)this.mOpensPdf, null));
+    }
+
     /// <summary>
     /// These members hide the base ones with no virtual dispatch, so calls through an OpensEpub
     /// reference use the base pointer.

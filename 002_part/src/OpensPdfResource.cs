@@ -7,8 +7,28 @@ public class OpensPdfResource : IDisposable
 {
     unsafe private OpensNative.OPSPDFResource* mPdfResource;
 
-    private void releaseNative()
+    /// <summary>
+    /// Takes ownership of o.
+    /// </summary>
+    unsafe public OpensPdfResource(OpensNative.OPSPDFResource* o)
     {
+        this.mPdfResource = o;
+    }
+
+    private unsafe void releaseNative()
+    {
+        OpensNative.OPSPDFResource* opsPdfResource = this.mPdfResource;
+        if (opsPdfResource != (OpensNative.OPSPDFResource*)null)
+        {
+            OpensNative.OPSResource_destroy((OpensNative.OPSResource*)opsPdfResource);
+            OpensNative.delete((void*)opsPdfResource);
+            this.mPdfResource = (OpensNative.OPSPDFResource*)null;
+        }
+    }
+
+    public unsafe int read(byte[] buffer)
+    {
+        return OpensNative.OPSResource_read((OpensNative.OPSResource*)this.mPdfResource, buffer);
     }
 
     public unsafe OpensResult close()

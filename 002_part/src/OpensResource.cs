@@ -23,8 +23,20 @@ public class OpensResource : IDisposable
         this.mEpubResource = o;
     }
 
-    private void releaseNative()
+    private unsafe void releaseNative()
     {
+        OpensNative.OPSResource* opsResource = this.mEpubResource;
+        if (opsResource != (OpensNative.OPSResource*)null)
+        {
+            OpensNative.OPSResource_destroy(opsResource);
+            OpensNative.delete((void*)opsResource);
+            this.mEpubResource = (OpensNative.OPSResource*)null;
+        }
+    }
+
+    public unsafe int read(byte[] buffer)
+    {
+        return OpensNative.OPSResource_read(this.mEpubResource, buffer);
     }
 
     public unsafe OpensResult close()

@@ -1,0 +1,6 @@
+public enum OpensSeek
+{
+    set,
+    cur,
+    end
+}
