@@ -17,8 +17,8 @@ public static unsafe class OpensNative
     public struct OPSFolder { public uint mLastError; public byte mFlags; public IntPtr mState; }
     public struct OPSPdf { public uint mLastError; public byte mFlags; public IntPtr mState; }
     public struct OPSLicenseDoc { public uint mLastError; public byte mFlags; }
-    public struct OPSResource { public uint mLastErrno; public byte mEof; public IntPtr mState; }
-    public struct OPSPDFResource { public uint mLastErrno; public byte mEof; public IntPtr mState; }
+    public struct OPSResource { public uint mLastErrno; public byte mFlags; public byte mEof; public IntPtr mState; }
+    public struct OPSPDFResource { public uint mLastErrno; public byte mFlags; public byte mEof; public IntPtr mState; }
 
     private class Book
     {
@@ -174,7 +174,7 @@ public static unsafe class OpensNative
         resource->mLastErrno = (uint)(data == null ? OpensResult.notFound : OpensResult.success);
         if (data != null)
         {
-            resource->mEof = 1;
+            resource->mFlags = 1;
             resource->mState = GCHandle.ToIntPtr(GCHandle.Alloc(new MemoryStream(data, false)));
         }
         return resource;
@@ -206,7 +206,9 @@ public static unsafe class OpensNative
     public static int OPSResource_read(OPSResource* resource, byte[] buffer)
     {
         MemoryStream s = stream(resource);
-        return s == null ? 0 : s.Read(buffer, 0, buffer.Length);
+        int count = s == null ? 0 : s.Read(buffer, 0, buffer.Length);
+        resource->mEof = (byte)(s == null || s.Position == s.Length ? 1 : 0);
+        return count;
     }
 
     public static long OPSResource_seek(OPSResource* resource, int offset, int whence)
@@ -226,7 +228,7 @@ public static unsafe class OpensNative
         if (resource == null)
             return (uint)OpensResult.notFound;
         free(ref resource->mState);
-        resource->mEof = 0;
+        resource->mFlags = 0;
         return 0;
     }
 

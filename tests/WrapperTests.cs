@@ -43,6 +43,7 @@ public class WrapperTests
             Assert.Equal(OpensResult.success, book.open(Folder(), ""));
             using (OpensResource resource = book.getResource("a.txt"))
             {
+                Assert.True(resource.isOpen());
                 Assert.Equal(10u, resource.getSize());
                 Assert.Equal(7u, resource.seek(-3, OpensSeek.end));
                 Assert.Equal(5u, resource.seek(-2, OpensSeek.cur));
@@ -50,6 +51,8 @@ public class WrapperTests
                 byte[] buffer = new byte[4];
                 Assert.Equal(4, resource.read(buffer));
                 Assert.Equal("2345", Encoding.ASCII.GetString(buffer));
+                Assert.Equal(4, resource.read(new byte[8]));
+                Assert.True(resource.isOpen());
             }
         }
     }
@@ -97,6 +100,7 @@ public class WrapperTests
             Assert.False(book.getLicenseDoc().isOpen());
             Assert.Equal(OpensResult.success, pdf.open(Pdf("<< /Encrypt 5 0 R >>"), Future));
             Assert.True(pdf.isEncrypted());
+            Assert.True(pdf.getResource().isOpen());
             pdf.open(Pdf(""), "");
             Assert.False(pdf.isEncrypted());
         }

@@ -73,7 +73,7 @@ public class OpensPdfResource : IDisposable
 
     public unsafe bool isOpen()
     {
-        return this.mPdfResource->mEof != (byte)0;
+        return this.mPdfResource->mFlags != (byte)0;
     }
 
     /// <summary>

@@ -83,7 +83,7 @@ public class OpensResource : IDisposable
 
     public unsafe bool isOpen()
     {
-        return this.mEpubResource->mEof != (byte)0;
+        return this.mEpubResource->mFlags != (byte)0;
     }
 
     /// <summary>
