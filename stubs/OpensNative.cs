@@ -206,8 +206,10 @@ public static unsafe class OpensNative
     public static int OPSResource_read(OPSResource* resource, byte[] buffer)
     {
         MemoryStream s = stream(resource);
-        int count = s == null ? 0 : s.Read(buffer, 0, buffer.Length);
-        resource->mEof = (byte)(s == null || s.Position == s.Length ? 1 : 0);
+        if (s == null)
+            return 0;
+        int count = s.Read(buffer, 0, buffer.Length);
+        resource->mEof = (byte)(s.Position == s.Length ? 1 : 0);
         return count;
     }
 
