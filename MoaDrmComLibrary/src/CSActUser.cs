@@ -18,13 +18,11 @@ public partial class CSActUser : IDisposable
     /// </summary>
     private unsafe void releaseNative()
     {
-        OpensNative.OPSActUser* opsActUser = this.mActUser;
-        if (opsActUser != (OpensNative.OPSActUser*)null)
+        if (this.mActUser != null)
         {
-            OpensNative.OPSActUser* opsActUserPtr = opsActUser;
-            OpensNative.OPSActUser_free(opsActUserPtr);
-            OpensNative.delete((void*)opsActUserPtr);
-            this.mActUser = (OpensNative.OPSActUser*)null;
+            OpensNative.OPSActUser_free(this.mActUser);
+            OpensNative.delete(this.mActUser);
+            this.mActUser = null;
         }
     }
 

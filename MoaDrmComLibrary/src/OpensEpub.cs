@@ -14,13 +14,11 @@ public class OpensEpub : IDisposable
     /// </summary>
     private unsafe void releaseNative()
     {
-        OpensNative.OPSEPub* opSEPub = this.mOpensEpub;
-        if (opSEPub != (OpensNative.OPSEPub*)null)
+        if (this.mOpensEpub != null)
         {
-            OpensNative.OPSEPub* opSEPubPtr = opSEPub;
-            OpensNative.OPSEPub_destroy(opSEPubPtr);
-            OpensNative.delete((void*)opSEPubPtr);
-            this.mOpensEpub = (OpensNative.OPSEPub*)null;
+            OpensNative.OPSEPub_destroy(this.mOpensEpub);
+            OpensNative.delete(this.mOpensEpub);
+            this.mOpensEpub = null;
         }
     }
 

@@ -12,13 +12,11 @@ public class OpensFolder : OpensEpub
     /// </summary>
     private unsafe void releaseNative()
     {
-        OpensNative.OPSFolder* opsFolder1 = this.mOpensFolder;
-        if (opsFolder1 != (OpensNative.OPSFolder*)null)
+        if (this.mOpensFolder != null)
         {
-            OpensNative.OPSFolder* opsFolder2 = opsFolder1;
-            OpensNative.OPSFolder_close(opsFolder2);
-            OpensNative.delete((void*)opsFolder2);
-            this.mOpensFolder = (OpensNative.OPSFolder*)null;
+            OpensNative.OPSFolder_close(this.mOpensFolder);
+            OpensNative.delete(this.mOpensFolder);
+            this.mOpensFolder = null;
         }
     }
 

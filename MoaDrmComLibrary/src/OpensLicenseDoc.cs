@@ -28,13 +28,11 @@ public class OpensLicenseDoc : IDisposable
     /// </summary>
     private unsafe void releaseNative()
     {
-        OpensNative.OPSLicenseDoc* opsLicenseDoc = this.mLicenseDoc;
-        if (opsLicenseDoc != (OpensNative.OPSLicenseDoc*)null)
+        if (this.mLicenseDoc != null)
         {
-            OpensNative.OPSLicenseDoc* opsLicenseDocPtr = opsLicenseDoc;
-            OpensNative.OPSLicenseDoc_close(opsLicenseDocPtr);
-            OpensNative.delete((void*)opsLicenseDocPtr);
-            this.mLicenseDoc = (OpensNative.OPSLicenseDoc*)null;
+            OpensNative.OPSLicenseDoc_close(this.mLicenseDoc);
+            OpensNative.delete(this.mLicenseDoc);
+            this.mLicenseDoc = null;
         }
     }
 

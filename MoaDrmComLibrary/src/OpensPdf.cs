@@ -11,15 +11,13 @@ public class OpensPdf : OpensEpub
     /// </summary>
     private unsafe void releaseNative()
     {
-        OpensNative.OPSPdf* opsPdf1 = this.mOpensPdf;
-        if (opsPdf1 != (OpensNative.OPSPdf*)null)
+        if (this.mOpensPdf != null)
         {
-            OpensNative.OPSPdf* opsPdf2 = opsPdf1;
             // Destroys through the EPUB entry point with a cast, so OPSPdf must share OPSEPub's
             // layout.
-            OpensNative.OPSEPub_destroy((OpensNative.OPSEPub*)opsPdf2);
-            OpensNative.delete((void*)opsPdf2);
-            this.mOpensPdf = (OpensNative.OPSPdf*)null;
+            OpensNative.OPSEPub_destroy((OpensNative.OPSEPub*)this.mOpensPdf);
+            OpensNative.delete(this.mOpensPdf);
+            this.mOpensPdf = null;
         }
     }
 

@@ -17,12 +17,11 @@ public class OpensPdfResource : IDisposable
 
     private unsafe void releaseNative()
     {
-        OpensNative.OPSPDFResource* opsPdfResource = this.mPdfResource;
-        if (opsPdfResource != (OpensNative.OPSPDFResource*)null)
+        if (this.mPdfResource != null)
         {
-            OpensNative.OPSResource_destroy((OpensNative.OPSResource*)opsPdfResource);
-            OpensNative.delete((void*)opsPdfResource);
-            this.mPdfResource = (OpensNative.OPSPDFResource*)null;
+            OpensNative.OPSResource_destroy((OpensNative.OPSResource*)this.mPdfResource);
+            OpensNative.delete(this.mPdfResource);
+            this.mPdfResource = null;
         }
     }
 

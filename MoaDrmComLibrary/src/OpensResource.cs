@@ -25,12 +25,11 @@ public class OpensResource : IDisposable
 
     private unsafe void releaseNative()
     {
-        OpensNative.OPSResource* opsResource = this.mEpubResource;
-        if (opsResource != (OpensNative.OPSResource*)null)
+        if (this.mEpubResource != null)
         {
-            OpensNative.OPSResource_destroy(opsResource);
-            OpensNative.delete((void*)opsResource);
-            this.mEpubResource = (OpensNative.OPSResource*)null;
+            OpensNative.OPSResource_destroy(this.mEpubResource);
+            OpensNative.delete(this.mEpubResource);
+            this.mEpubResource = null;
         }
     }
 
