@@ -12,14 +12,6 @@ public class OpensLicenseDoc : IDisposable
     /// </summary>
     unsafe public OpensLicenseDoc(OpensNative.OPSLicenseDoc* o)
     {
-        OpensNative.OPSLicenseDoc* opsLicenseDoc1 = this.mLicenseDoc;
-        if (opsLicenseDoc1 != (OpensNative.OPSLicenseDoc*)null)
-        {
-            OpensNative.OPSLicenseDoc* opsLicenseDoc2 = opsLicenseDoc1;
-            OpensNative.OPSLicenseDoc_close(opsLicenseDoc2);
-            OpensNative.delete((void*)opsLicenseDoc2);
-            this.mLicenseDoc = (OpensNative.OPSLicenseDoc*)null;
-        }
         this.mLicenseDoc = o;
     }
 

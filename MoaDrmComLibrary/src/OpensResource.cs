@@ -12,14 +12,6 @@ public class OpensResource : IDisposable
     /// </summary>
     unsafe public OpensResource(OpensNative.OPSResource* o)
     {
-        OpensNative.OPSResource* opsResource1 = this.mEpubResource;
-        if (opsResource1 != (OpensNative.OPSResource*)null)
-        {
-            OpensNative.OPSResource* opsResource2 = opsResource1;
-            OpensNative.OPSResource_destroy(opsResource2);
-            OpensNative.delete((void*)opsResource2);
-            this.mEpubResource = (OpensNative.OPSResource*)null;
-        }
         this.mEpubResource = o;
     }
 
