@@ -62,9 +62,9 @@ namespace MoaDrmComLibrary
             return (int)this.mEpub.open(epubPath, String.IsNullOrEmpty(jsonData) ? this.mLicenseData : jsonData);
         }
 
-        public void OpenEpub_SetLicenseData(String _setata)
+        public void OpenEpub_SetLicenseData(String _licenseData)
         {
-            this.mLicenseData = _setata;
+            this.mLicenseData = _licenseData;
         }
 
         public String OpenEpub_ReadData(String resourcePath, String savePath)

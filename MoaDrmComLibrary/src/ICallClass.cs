@@ -23,7 +23,7 @@ namespace MoaDrmComLibrary
         String ContentsDownload(String firstLicense, String downloadPath, String contentsKey, String ownerCode);
 
         int OpenEpub_OpenEPUB(String epubPath, String jsonData);
-        void OpenEpub_SetLicenseData(String _setata);
+        void OpenEpub_SetLicenseData(String _licenseData);
         String OpenEpub_ReadData(String resourcePath, String savePath);
 
         void OpenPDF(String pdfPath, String jsonData);
