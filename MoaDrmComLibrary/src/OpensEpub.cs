@@ -60,7 +60,7 @@ public class OpensEpub : IDisposable
 
     public unsafe bool isOpen()
     {
-        return this.mOpensEpub->mFlags != (byte)0;
+        return this.mOpensEpub->mFlags != 0;
     }
 
     public int getVersion()

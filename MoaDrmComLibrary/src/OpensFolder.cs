@@ -50,7 +50,7 @@ public class OpensFolder : OpensEpub
 
     public unsafe bool isOpen()
     {
-        return this.mOpensFolder->mFlags != (byte)0;
+        return this.mOpensFolder->mFlags != 0;
     }
 
     public int getVersion()

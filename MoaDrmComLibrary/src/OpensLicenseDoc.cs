@@ -38,7 +38,7 @@ public class OpensLicenseDoc : IDisposable
 
     public unsafe bool isOpen()
     {
-        return this.mLicenseDoc->mFlags != (byte)0;
+        return this.mLicenseDoc->mFlags != 0;
     }
 
     /// <summary>

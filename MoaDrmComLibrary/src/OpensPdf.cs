@@ -59,7 +59,7 @@ public class OpensPdf : OpensEpub
 
     public unsafe bool isOpen()
     {
-        return this.mOpensPdf->mFlags != (byte)0;
+        return this.mOpensPdf->mFlags != 0;
     }
 
     public int getVersion()

@@ -72,7 +72,7 @@ public class OpensPdfResource : IDisposable
 
     public unsafe bool isOpen()
     {
-        return this.mPdfResource->mFlags != (byte)0;
+        return this.mPdfResource->mFlags != 0;
     }
 
     /// <summary>

@@ -74,7 +74,7 @@ public class OpensResource : IDisposable
 
     public unsafe bool isOpen()
     {
-        return this.mEpubResource->mFlags != (byte)0;
+        return this.mEpubResource->mFlags != 0;
     }
 
     /// <summary>
